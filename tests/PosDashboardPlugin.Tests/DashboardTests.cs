@@ -13,10 +13,10 @@ namespace Resto.Front.Api.VELRERIA.PosDashboardPlugin.Tests
         [Fact]
         public void LinesFollowTheDefaultFormatsWithTheCurrencyDigits()
         {
-            var data = new DashboardData(DashboardGroupBy.CashierPos, DashboardPeriod.Shift, 76.368m, 3, "USD", 2);
+            var data = new DashboardData(DashboardGroupBy.CashierPos, DashboardPeriod.Shift, 76.37m, 3, "USD", 3);
 
             Assert.Equal("Avg by Cashier (POS)", data.Line1);
-            Assert.Equal("25.46 USD", data.Line2);
+            Assert.Equal("25.457 USD", data.Line2);
             Assert.Equal("Orders: 3 | Shift", data.Line3);
         }
 
