@@ -76,6 +76,8 @@ namespace FrontHost
                     Console.WriteLine($"Printed the receipt of order {order.Id} ({status}, {order.ResultSum})");
                     return true;
                 case "menu" when words.Length == 1:
+                    if (front.PluginsMenu.Count == 0)
+                        Console.WriteLine("The plugins menu is empty");
                     for (var i = 0; i < front.PluginsMenu.Count; i++)
                         Console.WriteLine($"{i + 1}. {front.PluginsMenu[i].Caption}");
                     return true;
