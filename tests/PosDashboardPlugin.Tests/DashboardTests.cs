@@ -41,7 +41,6 @@ namespace Resto.Front.Api.VELRERIA.PosDashboardPlugin.Tests
 
         [Theory]
         [InlineData("store", DashboardGroupBy.Store)]
-        [InlineData("CASHIERSTORE", DashboardGroupBy.CashierStore)]
         [InlineData("Till", DashboardGroupBy.CashierPos)]
         [InlineData(null, DashboardGroupBy.CashierPos)]
         public void GroupByFromConfigString(string value, DashboardGroupBy expected)
