@@ -21,8 +21,11 @@ namespace Resto.Front.Api.VELRERIA.PosDashboardPlugin.Dashboard
                 _windowThread = new Thread(() =>
                 {
                     _window = new DashboardWindow();
+                    // Closing the window shuts this dispatcher down, so the thread ends and the next
+                    // update creates a new window.
+                    _window.Closed += (sender, e) => Dispatcher.CurrentDispatcher.BeginInvokeShutdown(DispatcherPriority.Background);
                     _window.UpdateData(dashboardData.ColorLevel, dashboardData.Line1, dashboardData.Line2, dashboardData.Line3);
-                    _window.ShowDialog();
+                    _window.Show();
                     Dispatcher.Run();
                 });
                 _windowThread.SetApartmentState(ApartmentState.STA);
