@@ -276,8 +276,14 @@ namespace Resto.Front.Api.VELRERIA.PosDashboardPlugin.Dashboard
             var truncated = new DateTime(now.Year, now.Month, now.Day, now.Hour, 0, 0);
             var nextRun = truncated.AddHours(1);
             // One-shot period; each callback reschedules itself, so the interval tracks the clock
-            // hour.
-            timer.Change(nextRun - now, Timeout.InfiniteTimeSpan);
+            // hour. A Dispose during the server query has already released the timer.
+            try
+            {
+                timer.Change(nextRun - now, Timeout.InfiniteTimeSpan);
+            }
+            catch (ObjectDisposedException)
+            {
+            }
         }
 
         /// <summary>
