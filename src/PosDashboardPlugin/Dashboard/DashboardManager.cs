@@ -200,8 +200,8 @@ namespace Resto.Front.Api.VELRERIA.PosDashboardPlugin.Dashboard
                     return decimal.Zero;
                 }
 
-                decimal nds = productItem.TaxPercent ?? 0;
-                decimal productItemNetSalesSum = productItem.ResultSum / (oneHundred + nds) * oneHundred;
+                decimal taxPercent = productItem.TaxPercent ?? 0;
+                decimal productItemNetSalesSum = productItem.ResultSum / (oneHundred + taxPercent) * oneHundred;
                 decimal modifiersNetSalesSum = productItem.AssignedModifiers.Sum(mod => mod.ResultSum / (oneHundred + (mod.TaxPercent ?? 0)) * oneHundred);
 
                 return productItemNetSalesSum + modifiersNetSalesSum;

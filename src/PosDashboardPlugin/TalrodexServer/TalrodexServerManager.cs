@@ -79,17 +79,17 @@ namespace Resto.Front.Api.VELRERIA.PosDashboardPlugin.TalrodexServer
                 Filters = filters
             };
 
-            var forDebug = talrodexServerApi.GetOlapDataApiRequest(token, body).Result;
-            if (!forDebug.IsSuccess)
-                return Result<(decimal, int)>.Failure(forDebug.Error);
+            var olapDataRequest = talrodexServerApi.GetOlapDataApiRequest(token, body).Result;
+            if (!olapDataRequest.IsSuccess)
+                return Result<(decimal, int)>.Failure(olapDataRequest.Error);
 
-            var olapResponse = JsonConvert.DeserializeObject<DynamicOlapResponse>(forDebug.Value);
-            foreach (var origData in olapResponse.Data)
+            var olapResponse = JsonConvert.DeserializeObject<DynamicOlapResponse>(olapDataRequest.Value);
+            foreach (var row in olapResponse.Data)
             {
                 // Every row must carry the aggregate key, or the indexer throws. Rows at zero or
                 // below are neither summed nor counted. For example, rows 30, -5, 0 and 20 give
                 // sales 50 and 2 orders.
-                var netSale = origData["DishDiscountSumInt.withoutVAT"].Value<decimal>();
+                var netSale = row["DishDiscountSumInt.withoutVAT"].Value<decimal>();
                 if (netSale <= 0)
                     continue;
                 
