@@ -175,7 +175,7 @@ namespace Resto.Front.Api.VELRERIA.PosDashboardPlugin.TalrodexServer
             {
                 FilterType = "DateRange",
                 PeriodType = "TODAY",
-                From = $"2026-02-04T00:00:00.000"
+                From = "2026-02-04T00:00:00.000"
             };
             switch (period)
             {
